@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 internal static class Install
@@ -101,10 +102,10 @@ internal static class Install
             {
                 // The shortcut stays null if CreateShortcut threw. It is released before the shell
                 // that created it.
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(shortcut);
+                Marshal.FinalReleaseComObject(shortcut);
             }
 
-            System.Runtime.InteropServices.Marshal.FinalReleaseComObject(shell);
+            Marshal.FinalReleaseComObject(shell);
         }
     }
 }
